@@ -26,7 +26,9 @@ namespace JalviBex.Api
     public class TurnOffApi
     {
         private static readonly string _stateFile = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JalviBex", "turnedoff.txt");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            "JalviBex",
+            "turnedoff.txt");
 
         public void TurnOn(TurnOffApiAction action)
         {

@@ -20,7 +20,8 @@ namespace JalviBex.TurnOn.Tests
 
         private string StateFile => Path.Combine(ProductFolder, "turnedoff.txt");
 
-        private string Log => File.ReadAllText(Path.Combine(ProductFolder, "logs", "ui", "JalviBex.TurnOn.log"));
+        private string Log =>
+            File.ReadAllText(Path.Combine(ProductFolder, "logs", "ui", "JalviBex.TurnOn.log"));
 
         private int Run(params string[] args)
         {

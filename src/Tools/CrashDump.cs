@@ -19,7 +19,9 @@ namespace JalviBex.Tools
         private static void WriteDump()
         {
             var folder = Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JalviBex", "dumps");
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                "JalviBex",
+                "dumps");
             Directory.CreateDirectory(folder);
             var processId = Environment.ProcessId;
             var name = Assembly.GetEntryAssembly().GetName().Name;
